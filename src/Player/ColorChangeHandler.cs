@@ -149,10 +149,10 @@ namespace Player
 
                 if(!foundColor)
                 {
-                    // With no combination found, the absorb is reverted. JumpsAvailable is not
-                    // restored here, so it stays at the lowered value.
+                    // With no combination found, the absorb is reverted.
                     _colorsAbsorbed -= 1;
                     MaxJumps += 1;
+                    jumpingScript.JumpsAvailable = MaxJumps;
                     movementScript.movementSpeed *= movementSpeedChange;
                     movementScript.animator.speed = movementScript.movementSpeed / movementScript.animationMovementSpeed;
                     _scaling = false;
