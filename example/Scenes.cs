@@ -154,6 +154,12 @@ public static class Scenes
     colors.movementScript = movement;
     colors.transparentMaterial = transparent;
     collisions.cchScript = colors;
+    foreach (var (first, second, mixed) in new[] { (Red, Yellow, new Color(1, 0.5f, 0)), (Yellow, Blue, new Color(0, 1, 0)), (Red, Blue, new Color(0.5f, 0, 1)) })
+      colors.colorCombinations.Add(Asset<MeshRenderer>("Combination", "Untagged", first, second, mixed).gameObject);
+    var paint = Asset<ExtractedPaint>("ExtractedPaint", Constants.Tag.ExtractedPaint, new Color(1, 1, 1));
+    paint.gameObject.AddComponent<Rigidbody>();
+    paint.gameObject.AddComponent<Collider>();
+    Engine.SetField(colors, "paintPrefab", paint);
 
     var camera = new GameObject(name + "Camera").AddComponent<CameraMovement>();
     camera.transform.position = position + new Vector3(0, 3, -6);
@@ -177,6 +183,17 @@ public static class Scenes
     label.text = text;
     label.enabled = false;
     return overlay;
+  }
+
+  /// <summary>
+  /// A prefab with a renderer of the given colours and the component T.
+  /// </summary>
+  private static T Asset<T>(string name, string tag, params Color[] colors) where T : Component, new()
+  {
+    var prefab = Engine.Asset(name);
+    prefab.tag = tag;
+    prefab.AddComponent<MeshRenderer>().materials = System.Array.ConvertAll(colors, c => new Material(c));
+    return prefab.GetComponent<T>() ?? prefab.AddComponent<T>();
   }
 
   public static T Child<T>(GameObject parent, string name) where T : Component, new()

@@ -21,6 +21,33 @@ public abstract class EngineTest
   protected static void Exit(Component target, Component other) =>
     target.gameObject.SendMessage("OnTriggerExit", other.GetComponent<Collider>());
 
+  /// <summary>
+  /// Touches a colour source, holds the use axis for a frame and waits for the change to end.
+  /// </summary>
+  protected static void Absorb(Player.ColorChangeHandler player, Color color)
+  {
+    var source = new GameObject("Source") { tag = Constants.Tag.Color };
+    source.AddComponent<MeshRenderer>().material = new Material(color);
+    Collide(player, source);
+    Press(player.useButtonAxis);
+    Engine.Wait(player.changeTime + 0.1f);
+    Collide(player, source, "OnCollisionExit");
+  }
+
+  /// <summary>
+  /// Holds an axis for one frame, then releases it for one.
+  /// </summary>
+  protected static void Press(string axis)
+  {
+    Input.SetAxis(axis, 1);
+    Engine.Step();
+    Input.SetAxis(axis, 0);
+    Engine.Step();
+  }
+
+  protected static void AssertNear(Vector3 expected, Vector3 actual) =>
+    Assert.True(Vector3.Distance(expected, actual) < 1e-3f, $"Expected {expected}, got {actual}");
+
   protected static void Collide(Component target, GameObject other, string message = "OnCollisionEnter") =>
     target.gameObject.SendMessage(message, new Collision(other, target.GetComponent<Collider>()));
 }

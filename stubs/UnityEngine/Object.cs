@@ -33,6 +33,12 @@ namespace UnityEngine
     public static void Destroy(Object obj, float t = 0f) => Engine.Destroy(obj, t);
 
     /// <summary>
+    /// The scripts or components of a type on the scene's objects.
+    /// </summary>
+    public static T[] FindObjectsOfType<T>() where T : Object =>
+      Engine.objects.SelectMany(go => go.components.OfType<T>()).ToArray();
+
+    /// <summary>
     /// Copies the original's object with its components and children; the copies get Awake and
     /// OnEnable at once.
     /// </summary>
