@@ -40,7 +40,7 @@ namespace Levels
           PlayerPrefs.SetInt("S" + slotNumber + condition, 1);
         }
         
-        overlay.Activate(null); // Turns on overlay
+        overlay.Activate(this); // Turns on overlay
         _activated = true;
         // The coroutine runs on this activator, so destroying the overlay does not stop it.
         StartCoroutine(overlay.Fade()); // Goes off in x amount of time
