@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -32,6 +33,17 @@ public abstract class EngineTest
     Press(player.useButtonAxis);
     Engine.Wait(player.changeTime + 0.1f);
     Collide(player, source, "OnCollisionExit");
+  }
+
+  /// <summary>
+  /// Takes the colour, extracts it and gives back the paint ball that the player threw.
+  /// </summary>
+  protected static ExtractedPaint Throw(Player.ColorChangeHandler player, Color color)
+  {
+    Absorb(player, color);
+    Press(player.removeButtonAxis);
+    Engine.Wait(player.changeTime);
+    return Object.FindObjectsOfType<ExtractedPaint>().Last();
   }
 
   /// <summary>

@@ -171,6 +171,18 @@ public class PlayerTests : EngineTest
   }
 
   [Fact]
+  public void APaintBallBreaksOnAnythingButThePlayer()
+  {
+    var ball = Throw(_player, Scenes.Blue);
+    Collide(ball, _player.gameObject);
+    Engine.Step();
+    Assert.True(ball);
+    Collide(ball, new GameObject("Wall"));
+    Engine.Step();
+    Assert.False(ball);
+  }
+
+  [Fact]
   public void TheCameraOrbitsLooksAtThePlayerAndKeepsWithinBoundsScaledByItsSize()
   {
     TurnCamera(1, 3);
