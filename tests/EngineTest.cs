@@ -57,8 +57,8 @@ public abstract class EngineTest
     Engine.Step();
   }
 
-  protected static void AssertNear(Vector3 expected, Vector3 actual) =>
-    Assert.True(Vector3.Distance(expected, actual) < 1e-3f, $"Expected {expected}, got {actual}");
+  protected static void AssertNear(Vector3 expected, Vector3 actual, float tolerance = 1e-3f) =>
+    Assert.True(Vector3.Distance(expected, actual) < tolerance, $"Expected {expected}, got {actual}");
 
   protected static void Collide(Component target, GameObject other, string message = "OnCollisionEnter") =>
     target.gameObject.SendMessage(message, new Collision(other, target.GetComponent<Collider>()));
