@@ -16,6 +16,15 @@ public abstract class EngineTest
     Engine.Reset();
   }
 
+  /// <summary>
+  /// Loads a registered scene and wakes its objects.
+  /// </summary>
+  protected static void Load(int scene)
+  {
+    UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
+    Engine.Step(2);
+  }
+
   protected static void Enter(Component target, Component other) =>
     target.gameObject.SendMessage("OnTriggerEnter", other.GetComponent<Collider>());
 

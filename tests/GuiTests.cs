@@ -13,12 +13,6 @@ public class GuiTests : EngineTest
     Load(0);
   }
 
-  private static void Load(int scene)
-  {
-    SceneManager.LoadScene(scene);
-    Engine.Step(2);
-  }
-
   private static SaveSlotScript[] Slots(GameObject panel) => panel.GetComponent<GameLoaderScript>().slots.ToArray();
 
   private static void Click(GameObject button) => button.GetComponent<Button>().onClick.Invoke();

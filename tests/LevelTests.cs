@@ -15,12 +15,6 @@ public class LevelTests : EngineTest
     PlayerPrefs.SetInt("S1progress", 0);
   }
 
-  private static void Load(int scene)
-  {
-    SceneManager.LoadScene(scene);
-    Engine.Step(2);
-  }
-
   private static void BothEnter(Component target)
   {
     Enter(target, Scenes.Player1);
