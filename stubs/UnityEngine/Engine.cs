@@ -32,7 +32,7 @@ namespace UnityEngine
     private static int? _sceneToLoad;
     private static double _time;
 
-    public static int FrameCount { get; private set; }
+    internal static int FrameCount { get; private set; }
     internal static Scene ActiveScene { get; private set; } = new Scene("", -1);
 
     /// <summary>
