@@ -56,6 +56,16 @@ public class PlayerTests : EngineTest
   }
 
   [Fact]
+  public void APlayerTurnsTheShortWayRoundPastAFullCircle()
+  {
+    TurnCamera(1, 9);
+    Input.SetAxis("KBHorizontal", -1);
+    Input.SetAxis("KBVertical", 1);
+    Engine.Step();
+    Assert.InRange(_player.transform.eulerAngles.y, 225f, 360f);
+  }
+
+  [Fact]
   public void EachPressJumpsOnceWhileJumpsRemain()
   {
     _body.velocity = new Vector3(0, -3, 0);

@@ -110,11 +110,11 @@ namespace Player
         private void ChangeRotation(float oldY, float newY)
         {
             //This is needed since when rotating between 359 and 0 degrees the function messes up
-            if (oldY - newY > 180)
+            while (oldY - newY > 180)
             {
                 oldY -= 360;
             }
-            else if (oldY - newY < -180)
+            while (oldY - newY < -180)
             {
                 oldY += 360;
             }
