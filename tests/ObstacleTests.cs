@@ -154,6 +154,16 @@ public class ObstacleTests : EngineTest
     Assert.True(door.IsDoorOpen);
     Engine.Wait(0.1f);
     Assert.False(door.IsDoorOpen);
+
+    var second = Scenes.Player("Player2", "Pad", Vector3.zero);
+    Engine.Step();
+    Enter(button, _player);
+    Enter(button, second);
+    Exit(button, _player);
+    Engine.Wait(1);
+    Exit(button, second);
+    Engine.Wait(3);
+    Assert.False(door.IsDoorOpen);
   }
 
   private static (BlockButton, SeeThroughBlock) BlockButton(bool hasTimer)

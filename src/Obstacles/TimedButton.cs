@@ -16,9 +16,9 @@ namespace Obstacles
     private float timeToReset = 3f;
 
     /// <summary>
-    /// Kept so a returning player or a new exit can stop the pending release.
+    /// Each player's pending release, kept so their return or a new exit can stop it.
     /// </summary>
-    private IEnumerator _timerResetCoroutine;
+    private readonly System.Collections.Generic.Dictionary<GameObject, IEnumerator> _timerResetCoroutines = new System.Collections.Generic.Dictionary<GameObject, IEnumerator>();
 
 
     private void Start()
@@ -31,7 +31,7 @@ namespace Obstacles
     }
 
     /// <summary>
-    /// Button is pressed by a player. When a player triggers the button, our local coroutine is shut down. 
+    /// Button is pressed by a player. When a player triggers the button, their pending release is shut down. 
     /// </summary>
     /// <param name="other">The game object that collided</param>
     private void OnTriggerEnter(Collider other)
@@ -43,10 +43,10 @@ namespace Obstacles
         return;
       }
 
-      // A player stepping back on cancels the pending release even if their colour does not match.
-      if (_timerResetCoroutine != null)
+      // A player stepping back on cancels their pending release even if their colour does not match.
+      if (_timerResetCoroutines.TryGetValue(other.gameObject, out var timer))
       {
-        StopCoroutine(_timerResetCoroutine);
+        StopCoroutine(timer);
       }
 
       //For players located on the button
@@ -61,7 +61,7 @@ namespace Obstacles
     }
 
     /// <summary>
-    /// If it exits a collider we can start a timer. If another collider enters, destroy the timer. 
+    /// If it exits a collider we can start a timer. If the same collider enters again, destroy the timer. 
     /// </summary>
     /// <param name="other"></param>
     private void OnTriggerExit(Collider other)
@@ -72,16 +72,16 @@ namespace Obstacles
         return;
       }
 
-      if (_timerResetCoroutine != null)
+      if (_timerResetCoroutines.TryGetValue(other.gameObject, out var timer))
       {
-        StopCoroutine(_timerResetCoroutine);
+        StopCoroutine(timer);
       }
 
       //For players leaving the button
-      _timerResetCoroutine = StartResetTimer(other.gameObject);
+      _timerResetCoroutines[other.gameObject] = StartResetTimer(other.gameObject);
       // Release is delayed rather than immediate, so the doors stay open for timeToReset seconds
       // after leaving.
-      StartCoroutine(_timerResetCoroutine);
+      StartCoroutine(_timerResetCoroutines[other.gameObject]);
     }
 
     /// <summary>
@@ -111,15 +111,15 @@ namespace Obstacles
         var otherColor = player.CurrentMaterial.color;
         if (buttonMaterial.color != otherColor)
         {
-          if (_timerResetCoroutine != null)
+          if (_timerResetCoroutines.TryGetValue(player.gameObject, out var timer))
           {
-            StopCoroutine(_timerResetCoroutine);
+            StopCoroutine(timer);
           }
 
-          // A colour change starts the same delayed release as stepping off, replacing any pending
-          // one.
-          _timerResetCoroutine = StartResetTimer(player.gameObject);
-          StartCoroutine(_timerResetCoroutine);
+          // A colour change starts the same delayed release as stepping off, replacing the player's
+          // pending one.
+          _timerResetCoroutines[player.gameObject] = StartResetTimer(player.gameObject);
+          StartCoroutine(_timerResetCoroutines[player.gameObject]);
         }
       }
     }
