@@ -184,6 +184,10 @@ public class ObstacleTests : EngineTest
     Enter(button, cube);
     Assert.True(Solid(block));
     Assert.Equal(Scenes.Red, block.GetComponent<MeshRenderer>().material.color);
+    Enter(button, _player);
+    Exit(button, _player);
+    Engine.Wait(3);
+    Assert.True(Solid(block));
     Exit(button, cube);
     Engine.Wait(2.9f);
     Assert.True(Solid(block));

@@ -15,6 +15,7 @@ namespace Obstacles
         {
             IsPressed = false;
             _animator = GetComponent<Animator>();
+            activators = new HashSet<GameObject>();
 
             if (!hasTimer)
             {
@@ -77,19 +78,23 @@ namespace Obstacles
                 var playerControlls = other.GetComponent<ColorChangeHandler>();
                 var playerColor = PlayerSmr.material.color;
 
-                // The player must match the colour and hold at least minNeededColors.
-                if (buttonMaterial.color == playerColor && playerControlls.NumAbsorbedColors >= minNeededColors)
+                // The player must match the colour and hold at least minNeededColors; a button without a
+                // material takes any player.
+                if (buttonMaterial == null || (buttonMaterial.color == playerColor && playerControlls.NumAbsorbedColors >= minNeededColors))
                 {
+                    activators.Add(other.gameObject);
                     ButtonPressed();
                 }
             }
             else if (other.CompareTag("Cube"))
             {
-                // A cube presses the button on an exact colour match alone.
+                // A cube presses the button on an exact colour match alone, or any cube without a
+                // material.
                 var cubeMaterial = other.GetComponent<MeshRenderer>().material.color;
 
-                if (buttonMaterial.color == cubeMaterial)
+                if (buttonMaterial == null || buttonMaterial.color == cubeMaterial)
                 {
+                    activators.Add(other.gameObject);
                     ButtonPressed();
                 }
             }
@@ -99,7 +104,8 @@ namespace Obstacles
         {
             if (!IsPressed) return;
 
-            if (other.CompareTag("Player") || other.CompareTag("Cube"))
+            // Only the object that pressed the button releases it.
+            if ((other.CompareTag("Player") || other.CompareTag("Cube")) && activators.Remove(other.gameObject))
             {
                 ButtonReleased();
             }
@@ -125,8 +131,8 @@ namespace Obstacles
             }
 
             var playerColor = player.CurrentMaterial.color;
-            // Extracting to a different colour while on the button counts as stepping off.
-            if (buttonMaterial.color != playerColor)
+            // Extracting to a different colour while pressing the button counts as stepping off.
+            if (buttonMaterial.color != playerColor && activators.Remove(player.gameObject))
             {
                 ButtonReleased();
             }
