@@ -93,6 +93,7 @@ namespace GUI
       PlayerPrefs.SetInt("S" + _slotNumber + "checkpointNumber", 0);
       PlayerPrefs.SetInt("S" + _slotNumber + "colorsFound", 0);
       PlayerPrefs.SetInt("S" + _slotNumber + "colorsApplied", 0);
+      PlayerPrefs.SetInt("S" + _slotNumber + "newColorFound", 0);
       
       // If there are any reset conditions added, they will be reset
       foreach(string resetCondition in _resetConditions) 

@@ -40,7 +40,8 @@ namespace Player
         private void OnCollisionExit(Collision other)
         {
             if (other.gameObject.CompareTag("Floor") || other.gameObject.CompareTag("Platform") ||
-                other.gameObject.CompareTag("Player") || other.gameObject.CompareTag("Button"))
+                other.gameObject.CompareTag("Player") || other.gameObject.CompareTag("Button") ||
+                other.gameObject.CompareTag("Cube"))
             {
                 //if you walk off a platform, you lose one jump
                 jumpingScript.JumpsAvailable = cchScript.MaxJumps == 2 ? 1 : 0;
