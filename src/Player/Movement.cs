@@ -53,8 +53,7 @@ namespace Player
             {
                 if (_movementAxisVertical > 0) //forward
                 {
-                    // This is the degrees-per-radian factor.
-                    var newVal = 57.29578f * Mathf.Atan(_movementAxisHorizontal / _movementAxisVertical);
+                    var newVal = Mathf.Rad2Deg * Mathf.Atan(_movementAxisHorizontal / _movementAxisVertical);
                     if (newVal < 0)
                         //turn into 359 instead of -1 etc.
                         newVal += 360f;
@@ -65,7 +64,7 @@ namespace Player
                     // For backward input, adding 180 flips the heading to the rear. For example,
                     // H=1 and V=-1 gives 180-45=135.
                     ChangeRotation(_rotation.y,
-                        180 + 57.29578f * Mathf.Atan(_movementAxisHorizontal / _movementAxisVertical) +
+                        180 + Mathf.Rad2Deg * Mathf.Atan(_movementAxisHorizontal / _movementAxisVertical) +
                         cameraTransform.rotation.eulerAngles.y);
                 }
             }

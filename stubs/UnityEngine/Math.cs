@@ -152,7 +152,7 @@ namespace UnityEngine
   public static class Mathf
   {
     internal const float Deg2Rad = (float)(Math.PI / 180);
-    internal const float Rad2Deg = (float)(180 / Math.PI);
+    public const float Rad2Deg = (float)(180 / Math.PI);
 
     public static float Abs(float f) => Math.Abs(f);
     public static float Atan(float f) => (float)Math.Atan(f);
