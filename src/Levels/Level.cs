@@ -58,7 +58,7 @@ namespace Levels
       // progress only rises.
       if (roundedTotalPercentageCompletion > PlayerPrefs.GetInt("S" + slotNumber + "progress", roundedTotalPercentageCompletion))
       {
-        PlayerPrefs.SetInt("S" + slotNumber + "progress", (int) Mathf.Round(totalPercentageCompletion * 100));
+        PlayerPrefs.SetInt("S" + slotNumber + "progress", roundedTotalPercentageCompletion);
       }
       PlayerPrefs.SetString("S" + slotNumber + "level", "Level " + levelNumber);
       PlayerPrefs.SetInt("S" + slotNumber + "levelNumber", levelNumber);
