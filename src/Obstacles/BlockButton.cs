@@ -75,12 +75,12 @@ namespace Obstacles
             if (other.CompareTag("Player"))
             {
                 PlayerSmr = other.GetComponentInChildren<SkinnedMeshRenderer>();
-                var playerControlls = other.GetComponent<ColorChangeHandler>();
+                var playerChh = other.GetComponent<ColorChangeHandler>();
                 var playerColor = PlayerSmr.material.color;
 
                 // The player must match the colour and hold at least minNeededColors; a button without a
                 // material takes any player.
-                if (buttonMaterial == null || (buttonMaterial.color == playerColor && playerControlls.NumAbsorbedColors >= minNeededColors))
+                if (buttonMaterial == null || (buttonMaterial.color == playerColor && playerChh.NumAbsorbedColors >= minNeededColors))
                 {
                     activators.Add(other.gameObject);
                     ButtonPressed();
@@ -90,9 +90,9 @@ namespace Obstacles
             {
                 // A cube presses the button on an exact colour match alone, or any cube without a
                 // material.
-                var cubeMaterial = other.GetComponent<MeshRenderer>().material.color;
+                var cubeColor = other.GetComponent<MeshRenderer>().material.color;
 
-                if (buttonMaterial == null || buttonMaterial.color == cubeMaterial)
+                if (buttonMaterial == null || buttonMaterial.color == cubeColor)
                 {
                     activators.Add(other.gameObject);
                     ButtonPressed();

@@ -37,11 +37,11 @@ namespace Obstacles
         {
             if (_isActive)
             {
-                var sMaterial = _smrPlayer.material.color;
+                var playerColor = _smrPlayer.material.color;
                 if (Input.GetAxisRaw(_playerUseAxis) > 0)
                 {
                     // A lever with no material accepts any player colour.
-                    if (!_usingLever && (leverMaterial == null || leverMaterial.color == sMaterial))
+                    if (!_usingLever && (leverMaterial == null || leverMaterial.color == playerColor))
                     {
                         LeverPulled();
                         _usingLever = true;

@@ -93,9 +93,9 @@ namespace Player
 
                 // Emptying back to zero goes transparent. Otherwise the current material is copied
                 // so the lerp start and goal differ.
-                var goalMateral = _colorsAbsorbed == 0 ? transparentMaterial : new Material(_mr.material);
+                var goalMaterial = _colorsAbsorbed == 0 ? transparentMaterial : new Material(_mr.material);
 
-                StartCoroutine(ChangeSizeAndColor(goalSize, goalMateral, changeTime));
+                StartCoroutine(ChangeSizeAndColor(goalSize, goalMaterial, changeTime));
 
                 //Throws Colored Ball
                 ThrowColorBall();
@@ -135,14 +135,14 @@ namespace Player
             {
                 var foundColor = false;
 
-                foreach(var CC in colorCombinations)
+                foreach(var colorCombination in colorCombinations)
                 {
-                    var tempMR = CC.GetComponent<MeshRenderer>();
-                    if((tempMR.materials[0].color == startingMaterial.color && tempMR.materials[1].color == goalMaterial.color) ||
-                        (tempMR.materials[1].color == startingMaterial.color && tempMR.materials[0].color == goalMaterial.color))
+                    var combinationRenderer = colorCombination.GetComponent<MeshRenderer>();
+                    if((combinationRenderer.materials[0].color == startingMaterial.color && combinationRenderer.materials[1].color == goalMaterial.color) ||
+                        (combinationRenderer.materials[1].color == startingMaterial.color && combinationRenderer.materials[0].color == goalMaterial.color))
                     {
                         foundColor = true;
-                        goalMaterial = tempMR.materials[2];
+                        goalMaterial = combinationRenderer.materials[2];
                         break;
                     }
                 }
