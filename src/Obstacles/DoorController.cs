@@ -77,7 +77,7 @@ namespace Obstacles
         private IEnumerator OpenDoorCoroutine(int direction)
         {
             IsDoorOpen = true;
-            var pivot = door.transform.parent.transform.position;
+            var pivot = door.transform.parent.position;
             // The loop stops once the magnitude reaches maxOpenAngle, and it may overshoot by up
             // to one frame's step. _currentAngle carries over when a close is interrupted.
             while (Math.Abs(_currentAngle) < maxOpenAngle)
@@ -94,7 +94,7 @@ namespace Obstacles
             IsDoorOpen = false;
             // The door rotates back toward zero from whichever sign it opened to.
             var direction = _currentAngle < 0f ? 1 : -1;
-            var pivot = door.transform.parent.transform.position;
+            var pivot = door.transform.parent.position;
             while (direction * _currentAngle < 0)
             {
                 var deltaAngle = Time.deltaTime / doorAnimDuration * maxOpenAngle * direction;
